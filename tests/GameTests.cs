@@ -21,6 +21,7 @@ public class GameTests : SceneTest
         Assert.InRange(ragdoll.localScale.x, 0.1f, 0.149f);
         Program.Wait(0.5f);
         Assert.True(torso.position.y > -3);
+        Assert.Equal(3.2f * ragdoll.localScale.x, Vector3.Distance(torso.position, torso.Find("Head").position), 3);
     }
 
     [Fact]
