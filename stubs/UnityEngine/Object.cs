@@ -60,7 +60,7 @@ namespace UnityEngine
                 {
                     object v = f.GetValue(copied);
                     if (v is Object o && map.TryGetValue(o, out Object m)) f.SetValue(copied, m);
-                    else if (v is IList list && (v is Array || v.GetType().IsGenericType))
+                    else if (v is Array || v is IList && v.GetType().IsGenericType)
                     {
                         IList own = v is Array a ? (IList)a.Clone() : (IList)Activator.CreateInstance(v.GetType(), v);
                         for (int i = 0; i < own.Count; i++)
