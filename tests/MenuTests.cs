@@ -63,10 +63,10 @@ public class MenuTests : SceneTest
         Start("Menu", "sfx=1");
         Program.Swipe(360, 900, 360, 100);
         Assert.DoesNotContain("sound", Output);
-        Transform head = Find("PlayRagdoll").transform.Find("Torso").Find("Head");
+        Transform head = Part("PlayRagdoll", "Head").transform;
         float y = head.position.y;
         Cut(head.gameObject);
-        Cut(Find("PlayRagdoll").transform.Find("Torso").Find("LeftArm").gameObject);
+        Cut(Part("PlayRagdoll", "LeftArm"));
         Assert.Contains("sound Torso", Output);
         Program.Wait(1.2f);
         Assert.True(head.position.y < y);
@@ -74,7 +74,7 @@ public class MenuTests : SceneTest
         Assert.Equal(1, Lines("scene Game"));
 
         Start("Menu");
-        Cut(Find("ShopRagdoll").transform.Find("Torso").Find("Head").gameObject);
+        Cut(Part("ShopRagdoll", "Head"));
         Program.Wait(2);
         Assert.Equal(1, Lines("scene Shop"));
     }

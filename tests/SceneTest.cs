@@ -84,6 +84,8 @@ public abstract class SceneTest : IDisposable
 
     protected static GameObject Part(Ragdoll ragdoll, string name) => ragdoll.torsoObject.transform.Find(name).gameObject;
 
+    protected static GameObject Part(string ragdoll, string name) => Part(Find(ragdoll).GetComponent<Ragdoll>(), name);
+
     /// <summary>A swipe across the part, square to the line from the torso, reaching this far each side.</summary>
     protected static void Cut(GameObject part, float reach = 12)
     {

@@ -99,7 +99,7 @@ public class ShopTests : SceneTest
     public void CuttingTheBackRagdollDropsThePartAndLoadsTheMenu()
     {
         Start("Shop");
-        GameObject arm = Find("BackRagdoll").transform.Find("Torso").Find("LeftArm").gameObject;
+        GameObject arm = Part("BackRagdoll", "LeftArm");
         Cut(arm);
         Assert.Equal(RigidbodyType2D.Dynamic, arm.GetComponent<Rigidbody2D>().bodyType);
         Program.Wait(2);
