@@ -47,7 +47,7 @@ public static class Scenes
         blade.Add(new CircleCollider2D { radius = 0.03f, isTrigger = true, enabled = false });
         GameObject[] trails = Enumerable.Range(1, 24).Select(i => Engine.Prefab(Obj("Trail" + i))).ToArray();
         foreach (GameObject trail in trails) trail.Add(new Image { sprite = new Sprite(trail.name) });
-        blade.Add(new Blade { trails = trails, minCuttingVelocity = 0.0005f });
+        blade.Add(new Blade { trails = trails, minCuttingVelocity = 1.8f });
         return blade;
     }
 

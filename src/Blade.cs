@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -55,18 +56,19 @@ public class Blade : MonoBehaviour
                     circleCollider.enabled = false;
                     currentTrail = Instantiate(trail, transform);
                     isCutting = true;
+                    previousPos = cam.ScreenToWorldPoint(Input.GetTouch(0).position);
                 }
                 if (Input.touchCount > 0) if (Input.GetTouch(0).phase == TouchPhase.Ended) // cut End
                 {
                     circleCollider.enabled = false;
-                    foreach (Transform child in currentTrail.transform)
+                    foreach (Transform child in currentTrail.transform.Cast<Transform>().ToArray())
                     {
                         child.transform.SetParent(null);
-                        Destroy(child, 2f);
+                        Destroy(child.gameObject, 2f);
                     }
                     // Trail pieces are unparented so they stay where the cut ended and fade out
                     // while the blade moves on.
-                    foreach (Transform child in transform)
+                    foreach (Transform child in transform.Cast<Transform>().ToArray())
                     {
                         child.transform.SetParent(null);
                     }
@@ -81,6 +83,7 @@ public class Blade : MonoBehaviour
                     circleCollider.enabled = false;
                     currentTrail = Instantiate(trail, transform);
                     isCutting = true;
+                    previousPos = cam.ScreenToWorldPoint(Input.mousePosition);
                 }
                 else if (Input.GetMouseButtonUp(0) && !usingTouch) // cut End
                 {
@@ -111,9 +114,9 @@ public class Blade : MonoBehaviour
                 newPos = mousePos;
             }
 
-            // Distance times deltaTime: moving 0.5 units in a 0.016 s frame gives 0.008, which is
-            // compared with minCuttingVelocity.
-            float velocity = (newPos - previousPos).magnitude * Time.deltaTime;
+            // Distance over deltaTime, in units per second: moving 0.5 units in a 0.016 s frame
+            // gives about 31, which is compared with minCuttingVelocity.
+            float velocity = (newPos - previousPos).magnitude / Time.deltaTime;
 
             if (velocity > minCuttingVelocity)
             {
@@ -125,8 +128,7 @@ public class Blade : MonoBehaviour
                 circleCollider.enabled = false;
                 canCut = false;
             }
-            // Updated only while cutting, so the first frame of a new cut measures from where the
-            // previous cut ended.
+            // Updated while cutting and set to the pointer on press, so a new cut starts at rest.
             previousPos = newPos;
         }
     }

@@ -391,7 +391,7 @@ public class Game : MonoBehaviour
         for (int i = 0; i < lives; i++)
         {
             Vector3 newPosition = new Vector3((i * -60), 0, 1);
-            Quaternion newRotation = new Quaternion(0, 0, 0, 0);
+            Quaternion newRotation = Quaternion.identity;
             GameObject clone = Instantiate(livesIcon, newPosition, newRotation);
             clone.transform.SetParent(livesContainer, false);
             iconList.Add(clone);

@@ -46,7 +46,7 @@ public class Menu : MonoBehaviour
             playingDemo = true;
             Instantiate(handTutorial);
         }
-        if (Input.touchCount > 0) if (Input.GetTouch(0).phase == TouchPhase.Ended && Vector2.Distance(touchLocation, Input.mousePosition) < 10 && !playingDemo && EventSystem.current.currentSelectedGameObject == null)
+        if (Input.touchCount > 0) if (Input.GetTouch(0).phase == TouchPhase.Ended && Vector2.Distance(touchLocation, Input.GetTouch(0).position) < 10 && !playingDemo && EventSystem.current.currentSelectedGameObject == null)
         {
             hasPlayedDemo = true;
             playingDemo = true;

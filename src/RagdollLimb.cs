@@ -70,14 +70,16 @@ public class RagdollLimb : MonoBehaviour
 
         ragdollBodyScript = (RagdollBody) ? RagdollBody.GetComponent<Ragdoll>() : null;
 
-        // Colliders start as triggers and turn solid after 0.2 s, which presumably lets spawned
-        // parts separate first. Head parts need a CircleCollider2D and the rest a BoxCollider2D.
+        // Colliders start as triggers and turn solid after 0.2 s unless cut by then, which
+        // presumably lets spawned parts separate first. Head parts need a CircleCollider2D and the
+        // rest a BoxCollider2D.
         StartCoroutine(adjustTriggers());
     }
 
     IEnumerator adjustTriggers()
     {
         yield return new WaitForSeconds(.2f);
+        if (cut) yield break;
 
         if(head)
         {

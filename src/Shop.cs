@@ -158,6 +158,7 @@ public class Shop : MonoBehaviour
 
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
+            StopAllCoroutines();
             StartCoroutine(ShowAdWhenReady());
         }
         else

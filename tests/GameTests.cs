@@ -31,13 +31,14 @@ public class GameTests : SceneTest
         GameObject arm = Part(Next(), "LeftArm");
         Engine.Frame();
         Vector3 p = OnScreen(arm.transform.position);
+        Program.Swipe(p.x, p.y);
         Program.Swipe(Enumerable.Range(0, 21).SelectMany(i => new[] { p.x, p.y - 40 + 4 * i }).ToArray());
         Assert.Equal(0, game.score);
         Cut(arm);
         Assert.Equal("Score: 5", TextOf("Score"));
         Assert.Equal("+5", TextOf("Points(Clone)"));
         Assert.Contains("sound Torso", Output);
-        Assert.Equal(2, Count("Trail1(Clone)"));
+        Assert.Equal(3, Count("Trail1(Clone)"));
         Program.Wait(0.5f);
         Assert.True(arm.transform.position.y < arm.transform.parent.position.y - 1);
     }

@@ -104,6 +104,8 @@ namespace UnityEngine
             if (Advance(r)) routines.Add(r);
         }
 
+        internal static void StopCoroutines(MonoBehaviour owner) => routines.RemoveAll(r => r.owner == owner);
+
         /// <summary>Runs the coroutine to its next yield: null waits a frame, WaitForSeconds its time.</summary>
         static bool Advance(Routine r)
         {

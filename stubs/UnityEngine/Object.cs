@@ -139,6 +139,8 @@ namespace UnityEngine
 
         public void StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
+
         public static void print(object message) => Engine.output.WriteLine(message);
     }
 
