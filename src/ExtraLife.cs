@@ -39,7 +39,7 @@ public class ExtraLife : MonoBehaviour
             Vector2 endP = new Vector2(bladeLastPos.x, bladeLastPos.y);
 
             RaycastHit2D[] hits;
-            hits = Physics2D.RaycastAll(startP, endP - startP, (float)distance);
+            hits = Physics2D.RaycastAll(startP, endP - startP, distance);
             for (int i = 0; i < hits.Length; i++)
             {
                 if (hits[i].collider == collider)
@@ -53,7 +53,7 @@ public class ExtraLife : MonoBehaviour
                 }
             }
         }
-        bladeLastPos = bladeScript.isCutting ? new Vector3(blade.position.x, blade.position.y, blade.position.z) : Vector3.zero;
+        bladeLastPos = bladeScript.isCutting ? blade.position : Vector3.zero;
     }
 
     void cutHeart()

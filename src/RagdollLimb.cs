@@ -120,7 +120,7 @@ public class RagdollLimb : MonoBehaviour
             }
         }
 
-        bladeLastPos = (bladeScript.isCutting) ? new Vector3(blade.position.x, blade.position.y, blade.position.z) : Vector3.zero;
+        bladeLastPos = (bladeScript.isCutting) ? blade.position : Vector3.zero;
     }
 
     private void cutLimb()
@@ -215,7 +215,7 @@ public class RagdollLimb : MonoBehaviour
     {
         GameObject partObject = Instantiate(particles, emitFrom.transform);
         // Copies the body's scale so blood matches the figure's size.
-        partObject.transform.localScale = new Vector3(RagdollBody.transform.localScale.x, RagdollBody.transform.localScale.y, RagdollBody.transform.localScale.z);
+        partObject.transform.localScale = RagdollBody.transform.localScale;
         Destroy(partObject, destroyTime);
     }
 
