@@ -56,7 +56,7 @@ public class RagdollLimb : MonoBehaviour
         if (shopButton || menuButton) {
             cutAudio = gameObject.transform.parent.GetComponent<AudioSource>();
             playSFX = true;
-        };
+        }
         if (manager == null) {
             manager = GameObject.Find("Game Manager");
             game = manager.GetComponent<Game>();
@@ -103,11 +103,11 @@ public class RagdollLimb : MonoBehaviour
             var bladeDist = Vector3.Distance(bladeLastPos, blade.position);
 
             Vector2 newPos = new Vector2(blade.transform.position.x, blade.transform.position.y);
-            Vector2 OldPos = new Vector2(bladeLastPos.x, bladeLastPos.y);
+            Vector2 oldPos = new Vector2(bladeLastPos.x, bladeLastPos.y);
 
             // Casts from the current blade position back to the previous one, so a fast swipe that
             // skips past this collider in one frame still cuts it.
-            RaycastHit2D[] hits = Physics2D.RaycastAll(newPos, OldPos - newPos, bladeDist);
+            RaycastHit2D[] hits = Physics2D.RaycastAll(newPos, oldPos - newPos, bladeDist);
 
             for (int i = 0; i < hits.Length; i++)
             {

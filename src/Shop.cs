@@ -28,7 +28,7 @@ public class Shop : MonoBehaviour
     bool uiDisabled;
 
     // Secret code - unlocks all trails by selecting:
-    // trail 08, trail 8, trail 16, trail 16, trail 24, trail 24, trail 8, trail 16, trail 24
+    // trail 8, trail 8, trail 16, trail 16, trail 24, trail 24, trail 8, trail 16, trail 24
     int unlockCodeIndex;
     int[] unlockCode = new int[] { 8, 8, 16, 16, 24, 24, 8, 16, 24 };
 
